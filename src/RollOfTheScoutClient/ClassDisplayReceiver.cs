@@ -74,6 +74,7 @@ namespace RollOfTheScoutClient
         private void OnDestroy()
         {
             PhotonNetwork.RemoveCallbackTarget(this);
+            PeakNativeUi.NativeOverlay.Dispose();
             if (Instance == this) { Instance = null; }
         }
 
@@ -391,6 +392,7 @@ namespace RollOfTheScoutClient
             // The snapshot flag is true only when at least one pair parsed. A snapshot of only bad
             // items therefore hides the panel.
             _hasRemoteSnapshot = _remoteClasses.Count > 0;
+            InvalidateIntroCache();   // 本机职业可能已变,介绍需重拼
         }
 
         /// <summary>解析职业名称帧「职业编码=显示名称;...」入缓存,后到覆盖先到。</summary>
