@@ -1,5 +1,6 @@
 using System.IO;
 using Example;
+using HarmonyLib;
 using Photon.Pun;
 using UnityEngine;
 using Xunit;
@@ -67,6 +68,7 @@ namespace RollOfTheScoutClient.Tests
             Game.RunFrames(0.1f);
 
             Assert.Equal("Bob", names.playerNameText[2].text.text);
+            Assert.Empty(Harmony.GetPatchInfo(typeof(UIPlayerNames).GetMethod("UpdateName")).Postfixes);
             Assert.Empty(PhotonNetwork.CallbackTargets);
             Assert.Null(Game.Block("Toast"));
         }
