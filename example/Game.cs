@@ -81,6 +81,24 @@ namespace Example
             return name;
         }
 
+        /// <summary>The two third-party name mods: their dlls in the plugin folder, a label of each for every character.</summary>
+        public static void InstallNameMods()
+        {
+            foreach (string dll in new[] { "BetterPlayerDistance.dll", "SenseOfDirection.dll" })
+            {
+                string installed = Path.Combine(Paths.PluginPath, dll);
+                if (!File.Exists(installed))
+                {
+                    File.Copy(Path.Combine(AppContext.BaseDirectory, dll), installed);
+                }
+            }
+            new GameObject("SenseOfDirection").AddComponent<SenseOfDirection.PlayerLabelController>();
+            foreach (Character character in Character.AllCharacters)
+            {
+                character.gameObject.AddComponent<BetterPlayerDistance.PlayerLabel>();
+            }
+        }
+
         /// <summary>The network: one frame of the host's mod, [ModId, kind, payload], from sender.</summary>
         public static void Deliver(int sender, object kind, string payload, string modId = HostModId) =>
             PhotonNetwork.ReceiveEvent(new EventData { Code = EventCode, Sender = sender, CustomData = new object[] { modId, kind, payload } });
@@ -121,6 +139,11 @@ namespace Example
             foreach (PlayerName plate in Resources.FindObjectsOfTypeAll<UIPlayerNames>().SelectMany(n => n.playerNameText))
             {
                 output.WriteLine(plate.text.text);
+            }
+            output.WriteLine("== name mods' labels (BetterPlayerDistance | Sense of Direction) ==");
+            foreach (Character character in Character.AllCharacters)
+            {
+                output.WriteLine(character.GetComponent<BetterPlayerDistance.PlayerLabel>()?.Text + " | " + character.GetComponent<SenseOfDirection.PlayerLabel>()?.Text);
             }
         }
     }

@@ -20,6 +20,7 @@ namespace Example
             Game.LoadFont();
             Game.LoadPlugin();
             Game.JoinRoom(2);
+            Game.InstallNameMods();
 
             string line;
             while ((line = Console.ReadLine()) != null)
