@@ -10,7 +10,7 @@ namespace RollOfTheScoutClient.Tests
     {
         private const string PanelTitle = "<color=#FFE666>[职业分配 / Class List] Tab</color>";
 
-        private static float Top(string block) => Resources.FindObjectsOfTypeAll<RectTransform>().Single(r => r.gameObject.name == block).anchoredPosition.y;
+        private static RectTransform Root(string block) => Resources.FindObjectsOfTypeAll<RectTransform>().Single(r => r.gameObject.name == block);
 
         private static void Tap(KeyCode key)
         {
@@ -109,13 +109,12 @@ namespace RollOfTheScoutClient.Tests
             Game.Deliver(1, (byte)2, "notice");
             Game.RunFrames(0.1f);
             Assert.Null(Game.Block("ClassIntro"));
-            Assert.Equal(-12f, Top("Toast"));
+            Assert.Equal(-12f, Root("Toast").anchoredPosition.y);
 
             Input.SetKey(KeyCode.Tab, true);
             Game.RunFrames(0.1f);
             Assert.Equal("<color=#FFE666>[职业介绍 / Class Intro] Scout · 童军</color>\n" + ClassIntroText.Keywords(10) + "\n" + ClassIntroText.Intro(10), Game.Block("ClassIntro"));
-            float introHeight = Resources.FindObjectsOfTypeAll<RectTransform>().Single(r => r.gameObject.name == "ClassIntro").sizeDelta.y;
-            Assert.Equal(-(12f + introHeight + 8f), Top("Toast"));
+            Assert.Equal(-(12f + Root("ClassIntro").sizeDelta.y + 8f), Root("Toast").anchoredPosition.y);
 
             // A new class that ClassIntroText lacks takes the host's keywords and intro.
             Game.Deliver(1, (byte)1, "2=31");
