@@ -129,7 +129,7 @@ namespace Example
             }
             else
             {
-                output.WriteLine("== OnGUI (no font covers CJK) ==");
+                output.WriteLine("== OnGUI (overlay not ready) ==");
                 foreach ((Rect rect, string text) in GUI.Labels)
                 {
                     output.WriteLine("(" + rect.x + ", " + rect.y + ") " + text);
