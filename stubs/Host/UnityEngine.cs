@@ -242,7 +242,6 @@ namespace UnityEngine
         Tab = 9,
         BackQuote = 96,
         F1 = 282,
-        F2 = 283,
         LeftAlt = 308,
         Mouse2 = 325
     }
