@@ -242,14 +242,15 @@ namespace PeakOverheadCompat
             // The colour cache is keyed by view ID, not actor, so a new character object for the
             // same actor gets a fresh lookup.
             int viewId = (ch != null && ch.photonView != null) ? ch.photonView.ViewID : 0;
+            float retryAt;
             if (viewId != 0)
             {
                 string cached;
-                if (_colorByViewId.TryGetValue(viewId, out cached)) return cached;
+                // 缓存色只用到下次重读（0.5 s），玩家改色或新房间复用 view ID 时随之刷新
+                if (_colorByViewId.TryGetValue(viewId, out cached) && _colorRetryAt.TryGetValue(actor, out retryAt) && Time.time < retryAt) return cached;
             }
 
-            float retryAt;
-            // After a failed colour read the actor gets white for 0.5 s before the next attempt,
+            // After a failed colour read the actor gets white (or its last cached colour) for 0.5 s before the next attempt,
             // so a Character whose customization is not ready yet is not queried every frame.
             if (_colorRetryAt.TryGetValue(actor, out retryAt) && Time.time < retryAt)
                 return ColorFallback;
@@ -260,6 +261,7 @@ namespace PeakOverheadCompat
                 // Colours are cached only under a nonzero view ID; a view ID of 0 means no
                 // character was found, so nothing is cached and the next read is attempted again.
                 if (viewId != 0) _colorByViewId[viewId] = hex;
+                _colorRetryAt[actor] = Time.time + ColorRetrySeconds;
                 return hex;
             }
 

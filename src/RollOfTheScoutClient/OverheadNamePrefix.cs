@@ -12,8 +12,8 @@ namespace RollOfTheScoutClient
     ///
     /// <para>
     /// The class prefix is only rebuilt when the vanilla name, the class or the player color changes, and the
-    /// text is only written when it differs from the desired text. The player color is read once per
-    /// Character (ViewID); if it cannot be read, it falls back to white and is retried after 0.5s.
+    /// text is only written when it differs from the desired text. The player color is reread every 0.5s
+    /// and at once for a new Character (ViewID); if it cannot be read, it falls back to white and is retried after 0.5s.
     /// </para>
     ///
     /// <para><b>• Rich text:</b>
@@ -104,13 +104,13 @@ namespace RollOfTheScoutClient
             if (st.DesiredText != null && tmp.text != st.DesiredText) tmp.text = st.DesiredText;
         }
 
-        /// <summary>Color hex: rereads the customization color only when the player (ViewID) changes; when unavailable, falls back to white and retries after 0.5s.</summary>
+        /// <summary>Color hex: rereads the customization color every 0.5s and when the player (ViewID) changes; when unavailable, falls back to white and retries after 0.5s.</summary>
         private static void RefreshColor(OverheadNameState st, Character ch)
         {
             var vid = ViewIdOf(ch);
             // A new ViewID means a recreated Character, whose color may differ, so the cached
             // color is dropped.
-            if (st.ColorReady && st.ColorViewId == vid) return; // read once for the same Character; re-read whenever it is recreated
+            if (st.ColorReady && st.ColorViewId == vid && Time.time < st.ColorRetryAt) return; // same Character: reread every 0.5s; re-read whenever it is recreated
             if (st.ColorViewId != vid)
             {
                 st.ColorViewId = vid;
@@ -124,11 +124,12 @@ namespace RollOfTheScoutClient
             {
                 st.ColorHex = ColorUtility.ToHtmlStringRGB(ch.refs.customization.PlayerColor);
                 st.ColorReady = true;
+                st.ColorRetryAt = Time.time + ColorRetrySeconds;
             }
             catch
             {
                 // White keeps the prefix readable while the customization data is missing;
-                // ColorReady stays false so it is retried.
+                // it is retried after 0.5s.
                 st.ColorHex = "FFFFFF";
                 st.ColorRetryAt = Time.time + ColorRetrySeconds;
             }
