@@ -208,6 +208,7 @@ namespace PeakOverheadCompat
         private static readonly Dictionary<int, string> _colorByViewId = new Dictionary<int, string>();
         private static readonly Dictionary<int, Character> _characterByActor = new Dictionary<int, Character>();
         private static readonly Dictionary<int, float> _colorRetryAt = new Dictionary<int, float>();
+        private static readonly Dictionary<int, float> _colorRereadAt = new Dictionary<int, float>();
         private const string ColorFallback = "FFFFFF";
         private const float ColorRetrySeconds = 0.5f;
 
@@ -242,15 +243,16 @@ namespace PeakOverheadCompat
             // The colour cache is keyed by view ID, not actor, so a new character object for the
             // same actor gets a fresh lookup.
             int viewId = (ch != null && ch.photonView != null) ? ch.photonView.ViewID : 0;
-            float retryAt;
             if (viewId != 0)
             {
                 string cached;
+                float rereadAt;
                 // 缓存色只用到下次重读（0.5 s），玩家改色或新房间复用 view ID 时随之刷新
-                if (_colorByViewId.TryGetValue(viewId, out cached) && _colorRetryAt.TryGetValue(actor, out retryAt) && Time.time < retryAt) return cached;
+                if (_colorByViewId.TryGetValue(viewId, out cached) && _colorRereadAt.TryGetValue(viewId, out rereadAt) && Time.time < rereadAt) return cached;
             }
 
-            // After a failed colour read the actor gets white (or its last cached colour) for 0.5 s before the next attempt,
+            float retryAt;
+            // After a failed colour read the actor gets white for 0.5 s before the next attempt,
             // so a Character whose customization is not ready yet is not queried every frame.
             if (_colorRetryAt.TryGetValue(actor, out retryAt) && Time.time < retryAt)
                 return ColorFallback;
@@ -260,8 +262,11 @@ namespace PeakOverheadCompat
             {
                 // Colours are cached only under a nonzero view ID; a view ID of 0 means no
                 // character was found, so nothing is cached and the next read is attempted again.
-                if (viewId != 0) _colorByViewId[viewId] = hex;
-                _colorRetryAt[actor] = Time.time + ColorRetrySeconds;
+                if (viewId != 0)
+                {
+                    _colorByViewId[viewId] = hex;
+                    _colorRereadAt[viewId] = Time.time + ColorRetrySeconds;
+                }
                 return hex;
             }
 
